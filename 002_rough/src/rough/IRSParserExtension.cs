@@ -1,0 +1,7 @@
+namespace rough
+{
+    interface IRSParserExtension : IRSExtension,IRSVarExtension,IRSArrayExtension,IRSFunctionExtension
+    {
+        void setParser(Parser parser);
+    }
+}

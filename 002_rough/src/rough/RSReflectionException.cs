@@ -1,0 +1,32 @@
+namespace rough
+{
+    using System;
+
+    public class RSReflectionException: Exception
+    {
+
+        private string name=null;
+
+        public RSReflectionException()
+        {
+
+        }
+
+
+        public RSReflectionException(string str)
+        {
+
+            name = str;
+
+        }
+
+
+
+        public override string ToString()
+        {
+
+            // Returns null when made with the default constructor.
+            return name;
+        }
+    }
+}
