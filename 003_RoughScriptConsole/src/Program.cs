@@ -19,8 +19,7 @@ namespace RoughScriptConsole
             
             public string GetClassName(int classNo)
             {
-                // The classNo argument is ignored, so every call returns the same fixed string.
-                return "１班";
+                return classNo + "班";
             }
         }
 
@@ -45,8 +44,8 @@ namespace RoughScriptConsole
 
             script.setScriptVar("user", user);
 
-            // Fixed absolute path on an H: drive.
-            script.Load("H:\\脚本程序\\RoughScript\\示例\\test2.rs");
+            // The script path is the first argument; without one the old path on an H: drive is used.
+            script.Load(args.Length > 0 ? args[0] : "H:\\脚本程序\\RoughScript\\示例\\test2.rs");
             script.Run();
             Console.ReadKey();
         }

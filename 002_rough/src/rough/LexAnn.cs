@@ -69,6 +69,77 @@ namespace rough
         public const int TT_LLSE = 9035;
         public const int TT_NOT = 9036;
         public const int TT_EQ = 9037;
+
+        public const int TOK_UNDEF = 0;
+        public const int TOK_ID = TT_WORD;
+        public const int TOK_INT = TT_INTEGER;
+        public const int TOK_DBL = TT_DOUBLE;
+        public const int TOK_STR = TT_STRING;
+        public const int TOK_BOOL = TT_BOOL;
+        public const int TOK_NC = TT_NULL;
+        public const int TOK_FUNC_CALL = TT_FUNC;
+        public const int TOK_ARRAY = TT_ARRAY;
+        public const int TOK_NEWOBJ = TT_MEMBER_EXPRESSTION;
+        public const int TOK_CACHE = TT_EOL;
+        public const int TOK_EOL = TT_EOF;
+
+        public const int TOK_COND_IF = TT_IF;
+        public const int TOK_COND_IFF = TT_IFF;
+        public const int TOK_THEN = TT_THEN;
+        public const int TOK_ELSE = TT_ELSE;
+        public const int TOK_ELSEIF = TT_ELSIF;
+        public const int TOK_FORCEDWORD = TT_ELSIFF;
+        public const int TOK_ENDIF = TT_EIF;
+        public const int TOK_WHILE = TT_WHILE;
+        public const int TOK_ENDWHILE = TT_EWHILE;
+        public const int TOK_FOR = TT_FOR;
+        public const int TOK_ENDFOR = TT_EFOR;
+        public const int TOK_MACRO = TT_TO;
+        public const int TOK_STEP = TT_STEP;
+        public const int TOK_BREAK = TT_BREAK;
+        public const int TOK_CONTINUE = TT_CONTINUE;
+        public const int TOK_FUNC = TT_DEFFUNC;
+        public const int TOK_ENDFUNC = TT_EDEFFUNC;
+        public const int TOK_RETURN = TT_RETURN;
+
+        public const int TOK_DEF_INT = TT_DEFINT;
+        public const int TOK_DEF_STR = TT_DEFSTRING;
+        public const int TOK_DEF_DBL = TT_DEFDOUBLE;
+        public const int TOK_DEF_BOOL = TT_DEFBOOL;
+        public const int TOK_DEF_NC = TT_DEFOBJECT;
+
+        public const int TOK_ASSIGN = TT_EQ;
+        public const int TOK_EQ = TT_LEQ;
+        public const int TOK_NE = TT_LNEQ;
+        public const int TOK_GT = TT_LGR;
+        public const int TOK_GE = TT_LGRE;
+        public const int TOK_LT = TT_LLS;
+        public const int TOK_LE = TT_LLSE;
+        public const int TOK_ADD = TT_PLUS;
+        public const int TOK_SUB = TT_MINUS;
+        public const int TOK_MULTI = TT_MULT;
+        public const int TOK_DIV = TT_DIV;
+        public const int TOK_MOD = TT_MOD;
+        public const int TOK_AND = TT_LAND;
+        public const int TOK_OR = TT_LOR;
+        public const int TOK_NOT = TT_NOT;
+        public const int TOK_LPAREN = '(';
+        public const int TOK_RPAREN = ')';
+        public const int TOK_SEP = ',';
+
+        public const int OP_EQ = TOK_EQ;
+        public const int OP_NE = TOK_NE;
+        public const int OP_GT = TOK_GT;
+        public const int OP_GE = TOK_GE;
+        public const int OP_LT = TOK_LT;
+        public const int OP_LE = TOK_LE;
+        public const int OP_ADD = TOK_ADD;
+        public const int OP_SUB = TOK_SUB;
+        public const int OP_MULTI = TOK_MULTI;
+        public const int OP_DIV = TOK_DIV;
+        public const int OP_MOD = TOK_MOD;
+        public const int OP_AND = TOK_AND;
+        public const int OP_OR = TOK_OR;
         #endregion
 
         public int ttype;

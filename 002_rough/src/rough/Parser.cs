@@ -1894,13 +1894,13 @@ namespace rough
                     case LexAnn.OP_NE:// !=
                         return evalNEq(lVal, rVal);
                     case LexAnn.OP_GT:
-                        return evalLs(lVal, rVal);
-                    case LexAnn.OP_GE:
-                        return evalLse(lVal, rVal);
-                    case LexAnn.OP_LT:
                         return evalGr(lVal, rVal);
-                    case LexAnn.OP_LE:
+                    case LexAnn.OP_GE:
                         return evalGre(lVal, rVal);
+                    case LexAnn.OP_LT:
+                        return evalLs(lVal, rVal);
+                    case LexAnn.OP_LE:
+                        return evalLse(lVal, rVal);
                     case LexAnn.OP_MOD: // %
                         return evalMod(lVal, rVal);
                     case LexAnn.OP_AND: // &&

@@ -221,18 +221,28 @@ namespace rough
         }
         // With no extension answering, these fallbacks always throw an unsupported error.
         if (index == null)
-            return getVar(name);
+            return GetVar(name);
         else
-            return getVar(name, index);
+            return GetVar(name, index);
     }
 
-    public object getVar(string name)
+    public object GetVar(string name)
     {
         throw new RSUnsupportedException(name);
     }
 
 
-    public object getVar(string name, object index)
+    public object GetVar(string name, object index)
+    {
+        throw new RSUnsupportedException(name);
+    }
+
+    public void SetVar(string name, object value)
+    {
+        throw new RSUnsupportedException(name);
+    }
+
+    public void SetVar(string name, object index, object value)
     {
         throw new RSUnsupportedException(name);
     }
@@ -383,6 +393,12 @@ namespace rough
                     sprintlnout += (param[i] as RSObject).getObject();
                 Debug.WriteLine(sprintlnout);
 
+            } else if (name == ("print"))
+            {
+                string sprintout = "";
+                for (i = 0; i < param.Count; i++)
+                    sprintout += (param[i] as RSObject).getObject();
+                Console.WriteLine(sprintout);
             } else if (name==("parseArray"))
             { 
                 NArray narray = new NArray();
@@ -398,7 +414,7 @@ namespace rough
                 string sout = "";
                 for (i = 0; i < param.Count; i++)
                     sout += (param[i] as RSObject).getObject();
-                MessageBox.Show(sout);
+                ShowMessage(sout);
             }
             else if (name == ("parseBoolean"))
             {
@@ -478,6 +494,14 @@ namespace rough
             }
             // Functions with no value of their own return 0.
             return 0;
+        }
+
+        /// <summary>
+        /// Kept apart so that only alert needs WPF's PresentationFramework when it is compiled.
+        /// </summary>
+        private void ShowMessage(string text)
+        {
+            MessageBox.Show(text);
         }
     }
 }

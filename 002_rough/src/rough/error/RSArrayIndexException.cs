@@ -17,6 +17,11 @@ namespace rough.error
 
         }
 
+        public override string ToString()
+        {            
+            return "异常: 数组越界异常";            
+        }
+
 
     }
 }

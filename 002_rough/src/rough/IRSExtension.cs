@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace rough
+{
+    public interface IRSExtension
+    {
+        object callFunction(string name, IList<object> param);
+
+    }
+}
