@@ -1031,9 +1031,8 @@ namespace rough
                                         // Move onto '('. ParseCallFunc reads the arguments and
                                         // leaves ')' for this loop to pass.
                                         GetNextToken(); //进入方法解析方法
-                                        RSObject tmpFSObj = new RSObject();
-                                        tmpFSObj.setObject(ParseCallFunc(fname));
-                                        retVal = tmpFSObj;
+                                        object tmpFSObj = ParseCallFunc(fname);
+                                        retVal = tmpFSObj is RSObject ? tmpFSObj : new RSObject(tmpFSObj);
                                         break;
                                     }
                                 case LexAnn.TOK_ARRAY:
@@ -1114,25 +1113,24 @@ namespace rough
                                 object v = tmpFSObj.getObject();
                                 if (v is int || v is double)
                                 {
-                                    if (Convert.ToInt32(v) >= FS_FALSE)
+                                    if (Convert.ToInt32(v) == FS_FALSE)
                                     {
-                                        tmpFSObj.setObject(FS_N_TRUE);
+                                        retVal = new RSObject(FS_N_TRUE);
                                     }
                                     else
                                     {
-                                        tmpFSObj.setObject(FS_N_FALSE);
+                                        retVal = new RSObject(FS_N_FALSE);
                                     }
-                                    notExpr = false;
                                 }
                                 else if (v is bool)
                                 {
                                     if (Convert.ToBoolean(v))
                                     {
-                                        tmpFSObj.setObject(FS_N_FALSE);
+                                        retVal = new RSObject(FS_N_FALSE);
                                     }
                                     else
                                     {
-                                        tmpFSObj.setObject(FS_N_TRUE);
+                                        retVal = new RSObject(FS_N_TRUE);
                                     }
                                 }
                                 else
@@ -1141,6 +1139,7 @@ namespace rough
                                     if (retVal is RSObject) tt = " FSObject类型：  " + ((RSObject)retVal).getNullClass().Name;
                                     ParseError("异常：类型比较错误 " + tt);
                                 }
+                                notExpr = false;
                             }
 
                             if (isMinus)
@@ -1149,16 +1148,17 @@ namespace rough
                                 object v = tmpFSObj.getObject();
                                 if (v is int)
                                 {
-                                    tmpFSObj.setObject(-Convert.ToInt32(v));
+                                    retVal = new RSObject(-Convert.ToInt32(v));
                                 }
                                 else if (v is double)
                                 {
-                                    tmpFSObj.setObject(-Convert.ToDouble(v));
+                                    retVal = new RSObject(-Convert.ToDouble(v));
                                 }
                                 else
                                 {
                                     ParseError("异常：当前类型不能使用 -运算符");
                                 }
+                                isMinus = false;
                             }
                             valNode.value = retVal;
                             if (curNode != null)
@@ -1274,16 +1274,17 @@ namespace rough
                         {
                             if (temp is int)
                             {
-                                tmp3.setObject(-Convert.ToInt32(temp));
+                                retVal = new RSObject(-Convert.ToInt32(temp));
                             }
                             else if (temp is double)
                             {
-                                tmp3.setObject(-Convert.ToDouble(temp));
+                                retVal = new RSObject(-Convert.ToDouble(temp));
                             }
                             else
                             {
                                 ParseError("不是一元运算符 -");
                             }
+                            isMinus = false;
                         }
                         ETreeNode valNode2 = new ETreeNode();
                         valNode2.value = retVal;

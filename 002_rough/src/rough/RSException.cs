@@ -25,6 +25,7 @@ namespace rough
         /// </summary>
         /// <param name="error">thrown message</param>
         public RSException(string error)
+            : base(error)
         {
             this.error = error;
         }
