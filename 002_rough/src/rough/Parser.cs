@@ -1789,7 +1789,7 @@ namespace rough
                 for (int i = 1; i < names.Length; i++)
                 {
                     sb.Append(names[i]);
-                    if (i < names.Length)
+                    if (i < names.Length - 1)
                     {
                         sb.Append(".");
                     }

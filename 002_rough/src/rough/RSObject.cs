@@ -92,9 +92,7 @@ namespace rough
         public override int GetHashCode()
         {
 
-            // The hash is by reference while Equals compares values, so equal wrappers may hash
-            // differently in dictionaries.
-            return base.GetHashCode();
+            return value == null ? 0 : value.GetHashCode();
         }
 
 

@@ -418,32 +418,31 @@ namespace rough
             }
             else if (name == ("parseBoolean"))
             {
-                // The parse functions convert param[0] as passed, without unwrapping an RSObject.
-                return Convert.ToBoolean(param[0]);
+                return Convert.ToBoolean((param[0] as RSObject).getObject());
             }
             else if (name == ("parseChar"))
             {
-                return Convert.ToChar(param[0]);
+                return Convert.ToChar((param[0] as RSObject).getObject());
             }
             else if (name == ("parseInteger"))
             {
-                return Convert.ToInt32(param[0]);
+                return Convert.ToInt32((param[0] as RSObject).getObject());
             }
             else if (name == ("parseFloat"))
             {
-                return Convert.ToSingle(param[0]);
+                return Convert.ToSingle((param[0] as RSObject).getObject());
             }
             else if (name == ("parseDouble"))
             {
-                return Convert.ToDouble(param[0]);
+                return Convert.ToDouble((param[0] as RSObject).getObject());
             }
             else if (name == ("parseDecimal"))
             {
-                return Convert.ToDecimal(param[0]);
+                return Convert.ToDecimal((param[0] as RSObject).getObject());
             }
             else if (name == ("parseDateTime"))
             {
-                return Convert.ToDateTime(param[0]);
+                return Convert.ToDateTime((param[0] as RSObject).getObject());
             }
             else if (name == ("sleepMilliseconds"))
             {

@@ -182,7 +182,7 @@ namespace rough.extend
                 // ex: class.getClass(classname)
                 else if (name == "getClass")
                 {
-                    return new RSObject(getClass(paramList[0] as string));
+                    return new RSObject(getClass(paramList[0].ToString()));
                 }
                 else if(name == "null")
                 {

@@ -71,9 +71,21 @@ namespace rough.introspection
             return result;
         }
 
+        /// <summary>
+        /// get value by a dotted path of properties or fields
+        /// </summary>
+        /// <param name="obj">指定的对象</param>
+        /// <param name="name">属性名, 如 School.SchoolName</param>
+        /// <returns>the last value| return null maybe not  match</returns>
         public static object GetValue(object obj, string name)
         {
-            return null;
+            RSObject value = new RSObject(obj);
+            foreach (string n in name.Split('.'))
+            {
+                value = GetProperty(value, n);
+                if (value == null) return null;
+            }
+            return value.getObject();
         }
 
         /// <summary>
