@@ -41,8 +41,9 @@ namespace RoughScript.Tests
                 "if !t",
                 "  print(\"wrong\")",
                 "endif",
-                "print(t, \" \", !f && t, \" \", !3, \" \", !0)");
-            Assert.Equal(new[] { "True True False True" }, printed);
+                "print(t, \" \", !f && t, \" \", !3, \" \", !0)",
+                "print(!(1 > 2), \" \", !(1 > 2) && t, \" \", !(t) || f, \" \", !(3 - 3), \" \", !(1 + 1))");
+            Assert.Equal(new[] { "True True False True", "True True False True False" }, printed);
         }
 
         [Fact]
@@ -87,8 +88,18 @@ namespace RoughScript.Tests
                 "for int k = 3 to 1 step -1",
                 "  f = f + k",
                 "endfor",
-                "print(f)");
-            Assert.Equal(new[] { "two", "small", "then", "iff", "elseiff", "1245", "0,3,6,321" }, printed);
+                "print(f)",
+                "string o = \"\"",
+                "for int p = 1 to 2",
+                "  for int q = 1 to 3",
+                "    if p == 2 && q == 2 then break",
+                "    o = o + p + q",
+                "  endfor",
+                "endfor",
+                "for int e = 1 to 2",
+                "endfor",
+                "print(o)");
+            Assert.Equal(new[] { "two", "small", "then", "iff", "elseiff", "1245", "0,3,6,321", "11121321" }, printed);
         }
 
         [Fact]

@@ -428,7 +428,10 @@ namespace rough
             //作用域--
             --varDepth;
 
-            // Skip to the matching endfor, counting nested for headers, then step past it.
+            // Back on the header line, as in parseWhile, so the skip steps over this "for" and
+            // counts a nested for on the body's first line. Then skip to the matching endfor.
+            code.setCurLine(forLine);
+            ResetTokens();
             int depth = 1;
             do
             {
@@ -965,6 +968,43 @@ namespace rough
             return Convert.ToInt32(opPrio[op]);
         }
 
+        // ! on an operand or a group: a bool is negated, an int or double is true only when it
+        // is 0, and any other type is an error.
+        private object NotValue(object retVal)
+        {
+            RSObject tmpFSObj = retVal as RSObject;
+            object v = tmpFSObj.getObject();
+            if (v is int || v is double)
+            {
+                if (Convert.ToInt32(v) == FS_FALSE)
+                {
+                    return new RSObject(FS_N_TRUE);
+                }
+                else
+                {
+                    return new RSObject(FS_N_FALSE);
+                }
+            }
+            else if (v is bool)
+            {
+                if (Convert.ToBoolean(v))
+                {
+                    return new RSObject(FS_N_FALSE);
+                }
+                else
+                {
+                    return new RSObject(FS_N_TRUE);
+                }
+            }
+            else
+            {
+                string tt = retVal.GetType().Name;
+                if (retVal is RSObject) tt = " FSObject类型：  " + ((RSObject)retVal).getNullClass().Name;
+                ParseError("异常：类型比较错误 " + tt);
+            }
+            return retVal;
+        }
+
         /**
         ####################################################
         #						表达式的执行部分 		   #
@@ -1109,36 +1149,7 @@ namespace rough
                             }
                             if (notExpr)
                             {
-                                RSObject tmpFSObj = retVal as RSObject;
-                                object v = tmpFSObj.getObject();
-                                if (v is int || v is double)
-                                {
-                                    if (Convert.ToInt32(v) == FS_FALSE)
-                                    {
-                                        retVal = new RSObject(FS_N_TRUE);
-                                    }
-                                    else
-                                    {
-                                        retVal = new RSObject(FS_N_FALSE);
-                                    }
-                                }
-                                else if (v is bool)
-                                {
-                                    if (Convert.ToBoolean(v))
-                                    {
-                                        retVal = new RSObject(FS_N_FALSE);
-                                    }
-                                    else
-                                    {
-                                        retVal = new RSObject(FS_N_TRUE);
-                                    }
-                                }
-                                else
-                                {
-                                    string tt = retVal.GetType().Name;
-                                    if (retVal is RSObject) tt = " FSObject类型：  " + ((RSObject)retVal).getNullClass().Name;
-                                    ParseError("异常：类型比较错误 " + tt);
-                                }
+                                retVal = NotValue(retVal);
                                 notExpr = false;
                             }
 
@@ -1267,6 +1278,11 @@ namespace rough
                         // the loop then steps past it.
                         GetNextToken();
                         retVal = ParseExpr();
+                        if (notExpr)
+                        {
+                            retVal = NotValue(retVal);
+                            notExpr = false;
+                        }
                         RSObject tmp3 = retVal as RSObject;
                         object temp = tmp3.getObject();
                         //取反
