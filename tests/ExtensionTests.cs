@@ -36,6 +36,21 @@ namespace RoughScript.Tests
                 Sizes.Add(items.Length);
                 return items;
             }
+
+            public int Count(object label, int[] items)
+            {
+                return items.Length;
+            }
+
+            public object[] Echo(object[] items)
+            {
+                return items;
+            }
+        }
+
+        private class FunctionsOnly : IRSExtension
+        {
+            public object callFunction(string name, IList<object> param) { throw new RSUnsupportedException(name); }
         }
 
         private class Greeting : BasicExtension
@@ -82,8 +97,10 @@ namespace RoughScript.Tests
                 "print(m.School.SchoolName, \" \", m.Self().Greet(\"Bo\"))",
                 "m.Name = \"Cy\"",
                 "object math = getClass(\"System.Math\")",
-                "print(m.Name, \" \", math.Abs(-3), \" \", math.Max(2, 7))");
-            Assert.Equal(new[] { "Tech Ann greets Bo", "Cy 3 7" }, printed);
+                "print(m.Name, \" \", math.Abs(-3), \" \", math.Max(2, 7))",
+                "print(m.Missing())");
+            Assert.Equal(new[] { "Tech Ann greets Bo", "Cy 3 7" }, new[] { printed[0], printed[1] });
+            Assert.Contains("方法[Missing]不存在", string.Join("\n", printed));
             Assert.Equal("Cy", member.Name);
         }
 
@@ -102,8 +119,12 @@ namespace RoughScript.Tests
                 "table.Put(\"k\", 6)",
                 "object now = create(\"rs.data.NDateTime\")",
                 "print(list.Count, \" \", list.Get(0), \" \", table.Count, \" \", table.Get(\"k\"), \" \", table.Key.Get(0))",
-                "print(now.AddDays(1).ToString(\"yyyy-MM-dd\"))");
-            Assert.Equal(new[] { "1 2 1 6 k", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") }, printed);
+                "print(now.AddDays(1).ToString(\"yyyy-MM-dd\"))",
+                "object sb = create(\"System.Text.StringBuilder\", \"ab\")",
+                "sb.Append(\"c\")",
+                "list.Put(null)",
+                "print(sb.ToString(), \" \", list.Count)");
+            Assert.Equal(new[] { "1 2 1 6 k", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd"), "abc 2" }, printed);
         }
 
         [Fact]
@@ -111,18 +132,34 @@ namespace RoughScript.Tests
         {
             var host = new BasicIO();
             var reflection = new RSReflectionExtension();
+            host.RegisterExtension(new FunctionsOnly());
             host.RegisterExtension(reflection);
+            host.RegisterExtension(new ArrayExtension());
             Member member = NewMember();
             host.setScriptVar("m", member);
+            host.setScriptVar("text", typeof(string));
 
             Assert.Equal("Tech", host.getScriptVar("m.School.SchoolName"));
             Assert.Equal("Ann", host.getVarEntry("m.Name", null));
             host.setVarEntry("m.Name", null, "Dee");
             Assert.Equal("Dee", member.Name);
+            Assert.Throws<RSUnsupportedException>(() => host.setVarEntry("x", null, 5));
 
             int[] items = new int[450];
-            reflection.callFunction("m.Take", new List<object> { new RSObject(items) });
+            object taken = reflection.callFunction("m.Take", new List<object> { new RSObject(items) });
             Assert.Equal(new[] { 200, 200, 50 }, member.Sizes);
+            Assert.Equal(items, ((RSObject)taken).getObject());
+            reflection.callFunction("m.Take", new List<object> { new RSObject(new int[0]) });
+            Assert.Equal(new[] { 200, 200, 50, 0 }, member.Sizes);
+            Assert.Equal(200, host.getVarEntry("m.Sizes", new RSObject(1)));
+            Assert.Equal(450, reflection.callFunction("m.Count", new List<object> { new RSObject(null), new RSObject(items) }));
+            object[] mixed = { null, "b", 3 };
+            Assert.Equal(mixed, ((RSObject)reflection.callFunction("m.Echo", new List<object> { new RSObject(mixed) })).getObject());
+            Assert.Equal("b3", reflection.callFunction("text.Concat", new List<object> { new RSObject(mixed) }));
+
+            Assert.Throws<RSUnsupportedException>(() => reflection.callFunction("nothing.Take", new List<object>()));
+            ScriptRunner.Run(host, "int k = 1");
+            Assert.Contains("Missing", Assert.Throws<RSException>(() => host.callScriptFunction("m.Missing", new List<object>())).Message);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using rough;
 using Xunit;
 
@@ -18,8 +19,22 @@ namespace RoughScript.Tests
                 "print(a + b * 3 - (a + b) * 2, \" \", 7 / b, \" \", 7 % 3, \" \", d * b, \" \", a + d)",
                 "print(s + a, \" \", a < b && b >= 2, \" \", a == b || t, \" \", a != b, \" \", o)",
                 "print(\"joined \", ...",
-                "  a + b)");
-            Assert.Equal(new[] { "1 3 1 5 3.5", "n=1 True True True o", "joined 3" }, printed);
+                "  a + b)",
+                "print(\"a # b ...",
+                "c\")",
+                "print(1 + 2 * 3 > 6, \" \", 1 < 2 && 3 * 4 + 1 > 12)");
+            Assert.Equal(new[] { "1 3 1 5 3.5", "n=1 True True True o", "joined 3", "a # b c", "True True" }, printed);
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(new[] { "True" }, ScriptRunner.Run(new BasicIO(), "print(0.5 + 0.25 == 0.75)"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -76,6 +91,7 @@ namespace RoughScript.Tests
                 "int i = 0",
                 "while i < 5",
                 "  i = i + 1",
+                "  int v = i",
                 "  if i == 3 then continue",
                 "  w = w + i",
                 "endwhile",
@@ -86,6 +102,7 @@ namespace RoughScript.Tests
                 "  f = f + j + \",\"",
                 "endfor",
                 "for int k = 3 to 1 step -1",
+                "  int m = k",
                 "  f = f + k",
                 "endfor",
                 "print(f)",
@@ -174,6 +191,15 @@ namespace RoughScript.Tests
             Assert.Contains("不支持的扩展: missing", host.GetError()[0]);
             Assert.Equal("3", host.GetError()[1]);
             Assert.Contains("> b = missing + 1 <", host.GetContext());
+
+            host.Reset();
+            host.Load(new[] { "func bad(int x)", "  return missing", "endfunc", "bad(7)" }, 1);
+            ScriptRunner.Capture(() => host.Run());
+            Assert.Null(host.getScriptVar("x"));
+
+            host.Reset();
+            host.Load(new[] { "for int i = 0 to 2" }, 1);
+            ScriptRunner.Capture(() => Assert.Null(host.Run()));
         }
     }
 }

@@ -29,8 +29,8 @@ public class FuncEntry {
 
         string info = "" + startLine + " ";
         info += endLine + " ";
-        info += paramNames + " ";
-	    info+=param;
+        info += string.Join(",", paramNames) + " ";
+	    info+=string.Join(",", param);
 
 
         return info;

@@ -449,7 +449,7 @@ namespace rough
                         if (haveDeci)
                         {
                             ttype = TT_DOUBLE;
-                            value = double.Parse(s);
+                            value = double.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else
                         {

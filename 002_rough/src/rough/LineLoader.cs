@@ -40,6 +40,11 @@ namespace rough
                 }
                 reader.Close();
             }
+            if (contLine != null)
+            {
+                lines.Add(contLine.ToCharArray());
+                contLine = null;
+            }
             curLine = 0;
         }
 
@@ -52,6 +57,11 @@ namespace rough
             {
                 AddLine(lines[i], i + 1);
             }
+            if (contLine != null)
+            {
+                this.lines.Add(contLine.ToCharArray());
+                contLine = null;
+            }
 
             this.startLine = startLine;
         }
@@ -60,6 +70,7 @@ namespace rough
         {
             lines = new List<char[]>(200);
             curLine = 0;
+            contLine = null;
         }
 
         #region support [...] multiline
@@ -126,6 +137,7 @@ namespace rough
                     {
                         s = s.Substring(quota + 1);
                         quota = s.IndexOf('"');
+                        if (quota == -1) return false;   // 引号没有闭合，'#' 在字符串里
                         if (quota == 0 || s.ToCharArray()[quota - 1] != '\\')
                             inString = false;
                     }
@@ -141,7 +153,7 @@ namespace rough
 
         public void setCurLine(int n)
         {
-            if (n > lines.Count)
+            if (n >= lines.Count)
             {
                 n = lines.Count - 1;
             }
@@ -230,12 +242,9 @@ namespace rough
                         }
                         else if (chars[i] == '"')
                         {
-                            if (i >= 1)
+                            if (i == 0 || chars[i - 1] != '\\')
                             {
-                                if (chars[i - 1] != '\\')
-                                {
-                                    inString = true;
-                                }
+                                inString = true;
                             }
                         }
 

@@ -395,6 +395,7 @@ namespace rough
                     else
                     {
                         //直到行数结束为止 之后是  endfor 
+                        ++varDepth;
                         while (tok.ttype != LexAnn.TOK_ENDFOR && tok.ttype != LexAnn.TOK_EOL)
                         {
                             parseStmt();
@@ -410,6 +411,9 @@ namespace rough
                             }
                             GetNextToken();
                         }
+                        // 每一轮结束时删除循环体里定义的局部变量
+                        RemoveDepth();
+                        --varDepth;
                         //回到循环的起点
                         code.setCurLine(forLine + 1);
                         //读取新的Token
@@ -767,6 +771,8 @@ namespace rough
                         }
                         GetNextToken();
                     }
+                    // 每一轮结束时删除循环体里定义的局部变量
+                    RemoveDepth();
                     //回到循环的起点
                     code.setCurLine(whileLine);
 
@@ -1243,6 +1249,12 @@ namespace rough
                                 // right child of +, giving 7. 2 * 3 + 1 puts * as the left child
                                 // of +, giving 7. 5 - 2 - 1 groups as (5 - 2) - 1 = 2.
                                 int curPrio = GetPrio(tok.ttype);
+                                // Climb over every operator that binds at least as tight, so
+                                // 1 + 2 * 3 > 6 groups as (1 + 2 * 3) > 6.
+                                while (curNode.parent.parent != null && GetPrio(Convert.ToInt32(curNode.parent.parent.value)) >= curPrio)
+                                {
+                                    curNode = curNode.parent;
+                                }
                                 int upPrio = GetPrio(Convert.ToInt32(curNode.parent.value));
                                 if (curPrio <= upPrio)
                                 {
@@ -1252,7 +1264,7 @@ namespace rough
                                     {
                                         curNode.parent.parent.right = opNode;
                                     }
-                                    curNode.parent = opNode;
+                                    curNode.parent.parent = opNode;
                                     curNode = opNode;
                                 }
                                 else
@@ -1560,10 +1572,16 @@ namespace rough
                 //子函数执行
                 Parser tmpSub = this.subParser;
                 this.subParser = sub;
-                object rtv = sub.parse(entry.startLine + 1, entry.endLine - 1);
-                this.subParser = tmpSub;
-                code.setCurLine(curLine);
-                return rtv;
+                try
+                {
+                    return sub.parse(entry.startLine + 1, entry.endLine - 1);
+                }
+                finally
+                {
+                    // 出错时也要恢复调用者的子解释器和行号
+                    this.subParser = tmpSub;
+                    code.setCurLine(curLine);
+                }
             }
             else
             //调用宿主注册的方法
@@ -1616,7 +1634,7 @@ namespace rough
             this.error[2] = code.getLineAsString();
             this.error[3] = tok.ToString();
             this.error[4] = vars.ToString();
-            if (gVars != null) this.error[5] = gVars.Count > 0 ? "" : gVars.ToString();
+            if (gVars != null) this.error[5] = gVars.Count > 0 ? gVars.ToString() : "";
             s = "\n\t" + s + "\n" + GetContext();
             throw new RSException(s);
         }

@@ -14,6 +14,7 @@ namespace rough
 
 
         public RSReflectionException(string str)
+            : base(str)
         {
 
             name = str;

@@ -134,7 +134,7 @@ namespace rough
 
         /// <summary>
         /// Every registered extension is offered the write in order, so all of them receive it;
-        /// only an unsupported error stops the loop and is passed on.
+        /// one without variables, or one that throws an unsupported error, is passed over.
         /// </summary>
         public void setVarEntry(string name, object index, object value)
         {
@@ -149,21 +149,22 @@ namespace rough
                 {
                     if (index == null)
                     {
+                        if (!(VarSetter is IRSVarExtension)) continue;
                         ((IRSVarExtension)VarSetter).SetVar(name, value);
                         flag = true;
                     }
                     else
                     {
-
+                        if (!(VarSetter is IRSArrayExtension)) continue;
                         ((IRSArrayExtension)VarSetter).SetVar(name, index, value);
                         flag = true;
 
                     }
 
                 }
-                catch (RSUnsupportedException e)
+                catch (RSUnsupportedException)
                 {
-                    throw e;
+                    continue;
 
                 }
 

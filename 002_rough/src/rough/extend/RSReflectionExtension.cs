@@ -90,8 +90,11 @@ namespace rough.extend
                     }
 
                     SetProperty(o, objn, value);
+                    return;
                 }
             }
+
+            throw new RSUnsupportedException();
         }
 
         private void SetProperty(object obj, string propertyName, object value)
@@ -129,8 +132,10 @@ namespace rough.extend
 
                     if (o == null)
                         throw new RSException("变量 " + subn + " 是空");
-                   
-                    return getObjectVar(o, name);
+
+                    // 如 arg.ary[0]：读取成员，再取它的第 index 项
+                    if (index is RSObject) index = (index as RSObject).getObject();
+                    return ((System.Collections.IList)GetObjectValue(o, subn, name))[Convert.ToInt32(index)];
                 }
             }
             
@@ -163,7 +168,7 @@ namespace rough.extend
                     return NeedSplit(o, name, paramList);
                 }
                 else
-                    return null;
+                    throw new RSUnsupportedException();
 
             }
             else
@@ -207,7 +212,10 @@ namespace rough.extend
             foreach (object o in value)
             {
                 if (o == null || o.GetType() == null)
+                {
+                    i++;
                     continue;
+                }
 
                 object tmp = null; ;
                 if (o is RSObject)
@@ -219,9 +227,10 @@ namespace rough.extend
                     tmp = o;
                 }
 
-                if (tmp.GetType().IsArray && i == p)
+                if (tmp != null && tmp.GetType().IsArray && i == p)
                 {
                     IList<Array> ret = new List<Array>();
+                    object last = null;
 
                     Array a = tmp as Array;
 
@@ -233,7 +242,7 @@ namespace rough.extend
 
                     for (int j = 0; j < cn; ++j)
                     {
-                        Array sub = Array.CreateInstance(a.GetValue(0).GetType(),
+                        Array sub = Array.CreateInstance(a.GetType().GetElementType(),
                         MAX_UNIT);
 
                         Array.Copy(a, ptr, sub, 0, MAX_UNIT);
@@ -247,14 +256,16 @@ namespace rough.extend
                         }
 
                         Array array = r as Array;
+                        arr = array != null;
+                        last = r;
 
                         ret.Add(array);
                         ptr += MAX_UNIT;
                     }
 
-                    if (rest != 0)
+                    if (rest != 0 || cn == 0)
                     {
-                        Array sub = Array.CreateInstance(a.GetValue(0).GetType(),
+                        Array sub = Array.CreateInstance(a.GetType().GetElementType(),
                         rest);
 
 
@@ -269,6 +280,8 @@ namespace rough.extend
                         }
 
                         Array array = r as Array;
+                        arr = array != null;
+                        last = r;
 
                         ret.Add(array);
                     }
@@ -283,7 +296,7 @@ namespace rough.extend
                             size += _a.Length;
                         }
 
-                        Array its = Array.CreateInstance(ret[0].GetValue(0).GetType(), size);
+                        Array its = Array.CreateInstance(ret[0].GetType().GetElementType(), size);
 
                         ptr = 0;
                         foreach (Array _a in ret)
@@ -296,7 +309,7 @@ namespace rough.extend
                     }
                     else
                     {
-                        return new RSObject( ret.ToArray<Array>());
+                        return last;
                     }
 
                 }
@@ -314,8 +327,9 @@ namespace rough.extend
             {
                 z = objectMethod(obj, m, value.ToArray());
             }
-            catch
+            catch (Exception e)
             {
+                throw e;
             }
 
             return z;
@@ -379,8 +393,7 @@ namespace rough.extend
             }
             catch (Exception e)
             {
-                Console.WriteLine(e);
-                return nullObj;
+                throw new RSReflectionException("异常： 调用方法 [" + methodName + "]" + (e.InnerException ?? e).Message);
             }
 
         }
@@ -438,9 +451,9 @@ namespace rough.extend
                 {
                     ParameterInfo[] ps = cs[i].GetParameters();
                     Type[] cps = IntrospectorBase.GetTypeT(ps);
-                    if (cps.Length == 0)
+                    if (cps.Length == rp.Length)
                     {
-                        return Activator.CreateInstance(cls);
+                        return Activator.CreateInstance(cls, rp);
                     }
                 }
 

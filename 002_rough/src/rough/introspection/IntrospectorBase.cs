@@ -32,18 +32,18 @@ namespace rough.introspection
             for (int i = 0; i < result.Length; i++)
             {
                 object ob=paramsList[i];
-                // RSObject arguments give the type of the value they wrap; a null entry has no
-                // type and GetType on it throws.
+                // RSObject arguments give the type of the value they wrap; a null, with no type of
+                // its own, is looked up as object.
                 if (ob != null && ob is RSObject)
                 {
 
-                    result[i] = ((RSObject)ob).getObject().GetType();
+                    result[i] = ((RSObject)ob).getNullClass() ?? typeof(object);
 
                 }
                 else
                 {
 
-                    result[i] = ob.GetType();
+                    result[i] = ob == null ? typeof(object) : ob.GetType();
 
                 }
             }
@@ -244,18 +244,17 @@ namespace rough.introspection
 
 
             }
-            // If no method matches, method is null and the Invoke below throws inside the catch,
-            // so the call gives a wrapped null.
+            // A method that matches nothing, or that throws, is a script error.
             MethodInfo method = new IntrospectorBase().getMethod(classObj, name, param.ToArray());
+            if (method == null) throw new RSException("异常：方法[" + name + "]不存在");
             object result = null;
             try
             {
-                // Every exception from the call is swallowed and becomes a wrapped null result.
                 result = method.Invoke(obj.getObject(), ((IList<object>)param).ToArray());
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                throw new RSException("异常： 调用方法 [" + name + "]" + (e.InnerException ?? e).Message);
             }
             return new RSObject(result);
         }
