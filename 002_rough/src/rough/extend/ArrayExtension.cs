@@ -13,8 +13,8 @@ namespace rough.extend
     public override object GetVar(string name)
     {
 
-        // Plain variables are not handled; throwing lets lookup move to other extensions, but on
-        // write the script passes this exception on.
+        // Plain variables are not handled; throwing lets lookup and writes move to other
+        // extensions.
         throw new RSUnsupportedException();
     }
 
