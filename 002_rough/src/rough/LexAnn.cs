@@ -79,22 +79,22 @@ namespace rough
         public const int TOK_NC = TT_NULL;
         public const int TOK_FUNC_CALL = TT_FUNC;
         public const int TOK_ARRAY = TT_ARRAY;
-        public const int TOK_NEWOBJ = TT_MEMBER_EXPRESSTION;
-        public const int TOK_CACHE = TT_EOL;
-        public const int TOK_EOL = TT_EOF;
+        public const int TOK_MEMBER = TT_MEMBER_EXPRESSTION;
+        public const int TOK_EOL = TT_EOL;
+        public const int TOK_EOF = TT_EOF;
 
         public const int TOK_COND_IF = TT_IF;
         public const int TOK_COND_IFF = TT_IFF;
         public const int TOK_THEN = TT_THEN;
         public const int TOK_ELSE = TT_ELSE;
         public const int TOK_ELSEIF = TT_ELSIF;
-        public const int TOK_FORCEDWORD = TT_ELSIFF;
+        public const int TOK_ELSEIFF = TT_ELSIFF;
         public const int TOK_ENDIF = TT_EIF;
         public const int TOK_WHILE = TT_WHILE;
         public const int TOK_ENDWHILE = TT_EWHILE;
         public const int TOK_FOR = TT_FOR;
         public const int TOK_ENDFOR = TT_EFOR;
-        public const int TOK_MACRO = TT_TO;
+        public const int TOK_TO = TT_TO;
         public const int TOK_STEP = TT_STEP;
         public const int TOK_BREAK = TT_BREAK;
         public const int TOK_CONTINUE = TT_CONTINUE;
@@ -229,13 +229,13 @@ namespace rough
         {
 
             if (pos < length) return line[pos++];
-            else return -1;
+            else return EOL;
         }
 
         private int peekChar(int offset)
         {
             int pos2 = pos + offset - 1;
-            if (pos2 >= length) return -1;
+            if (pos2 >= length) return EOL;
             else return line[pos2];
         }
 
@@ -288,7 +288,7 @@ namespace rough
                         break;
                     case '"':
                         c = getChar();
-                        while (c != -1 && c != '"')
+                        while (c != EOL && c != '"')
                         {
                             if (c == '\\')
                             {

@@ -205,7 +205,7 @@ namespace rough
             //读取第一个标记
             GetNextToken();
 
-            while (tok.ttype != LexAnn.TOK_EOL)
+            while (tok.ttype != LexAnn.TOK_EOF)
             {
                 // A return anywhere below, even inside nested blocks, unwinds to here as
                 // RetException after storing its value in retVal.
@@ -295,18 +295,18 @@ namespace rough
                 case LexAnn.TOK_ID:
                     ParseAssign();
                     break;
-                case LexAnn.TOK_CACHE:
+                case LexAnn.TOK_EOL:
                     tok.nextToken();
                     break;
                 case LexAnn.TOK_UNDEF:
                     //忽略不合法的标记
                     break;
                 //对象的引用地址编辑
-                case LexAnn.TOK_NEWOBJ:
+                case LexAnn.TOK_MEMBER:
                     ParseMemberExpression();
                     break;
                 //到达代码的尽头 退出代码的执行
-                case LexAnn.TOK_EOL:
+                case LexAnn.TOK_EOF:
                     break;
                 default:
                     ParseError("异常： 意外的标识符 " + tok);
@@ -330,8 +330,8 @@ namespace rough
             int toPos = 0;
             int addPos = 1;
 
-            // Header form: for int i = start <TOK_MACRO> end [step n]. parseVarDef declares i one
-            // depth deeper, stops at TOK_MACRO and leaves the name in the temp_var_name field. The
+            // Header form: for int i = start to end [step n]. parseVarDef declares i one
+            // depth deeper, stops at "to" and leaves the name in the temp_var_name field. The
             // local copy keeps it from being overwritten by a nested for header. The body is
             // re-read from forLine + 1, so the header must fit on one line.
             forLine = code.getCurLine();
@@ -349,7 +349,7 @@ namespace rough
             GetNextToken();
 
             // Any failure here, including a ParseError from the expressions, is replaced by the
-            // one generic for error. Example: int i = 0 <TOK_MACRO> 10 step 2 gives startPos 0,
+            // one generic for error. Example: int i = 0 to 10 step 2 gives startPos 0,
             // toPos 10 and addPos 2.
             try
             {
@@ -396,7 +396,7 @@ namespace rough
                     {
                         //直到行数结束为止 之后是  endfor 
                         ++varDepth;
-                        while (tok.ttype != LexAnn.TOK_ENDFOR && tok.ttype != LexAnn.TOK_EOL)
+                        while (tok.ttype != LexAnn.TOK_ENDFOR && tok.ttype != LexAnn.TOK_EOF)
                         {
                             parseStmt();
                             //退出循环了		  
@@ -442,7 +442,7 @@ namespace rough
                 this.GetNextToken();
                 if (tok.ttype == LexAnn.TOK_FOR) depth++;
                 if (tok.ttype == LexAnn.TOK_ENDFOR) depth--;
-                if (tok.ttype == LexAnn.TOK_EOL) ParseError("错误：不能找到 endfor结束标记");
+                if (tok.ttype == LexAnn.TOK_EOF) ParseError("错误：不能找到 endfor结束标记");
             } while (depth > 0);
 
             GetNextToken();
@@ -503,18 +503,18 @@ namespace rough
                     tmpRSObj = ParseExpr() as RSObject;
                     SetVar(vname, tmpRSObj);
                 }
-                else if (tok.ttype != (LexAnn.TOK_SEP) && tok.ttype != LexAnn.TOK_CACHE)
+                else if (tok.ttype != (LexAnn.TOK_SEP) && tok.ttype != LexAnn.TOK_EOL)
                 {
                     ParseError("Expected ','");
                 }
                 //for 语句中的循环变量
-                if (tok.ttype == LexAnn.TOK_MACRO)
+                if (tok.ttype == LexAnn.TOK_TO)
                 {
                     temp_var_name = vname;
                     break;
                 }
 
-            } while (tok.ttype != (LexAnn.TOK_CACHE));//直到行结束
+            } while (tok.ttype != (LexAnn.TOK_EOL));//直到行结束
         }
         /**
         * if statement started.
@@ -536,7 +536,7 @@ namespace rough
         private void praseCommonIf(bool isIf)
         {
             // Shared by if and iff. "if cond then stmt" on one line needs no endif. Otherwise the
-            // block runs up to else, elseif, TOK_FORCEDWORD or endif.
+            // block runs up to else, elseif, elseiff or endif.
             bool expVal;
             int depth;
             bool bool_to_if = false;//老的方式不需要这个变量
@@ -565,7 +565,7 @@ namespace rough
             if (tok.ttype == (LexAnn.TOK_THEN))
             {
                 GetNextToken();
-                if (tok.ttype != (LexAnn.TOK_CACHE))
+                if (tok.ttype != (LexAnn.TOK_EOL))
                 {
                     //判断条件为 if is true else if false
                     if (expVal ^ isIf != true) //if的条件满足
@@ -585,7 +585,7 @@ namespace rough
                     else
                     {
                         //忽略掉所有的语句
-                        while (tok.ttype != LexAnn.TOK_CACHE)
+                        while (tok.ttype != LexAnn.TOK_EOL)
                         {
                             GetNextToken();
                         }
@@ -603,7 +603,7 @@ namespace rough
                 if (expVal ^ isIf != true)
                 {
                     GetNextToken();
-                    while (tok.ttype != LexAnn.TOK_ELSE && tok.ttype != LexAnn.TOK_ELSEIF && tok.ttype != LexAnn.TOK_EOL && tok.ttype != LexAnn.TOK_ENDIF && tok.ttype != LexAnn.TOK_FORCEDWORD)
+                    while (tok.ttype != LexAnn.TOK_ELSE && tok.ttype != LexAnn.TOK_ELSEIF && tok.ttype != LexAnn.TOK_EOF && tok.ttype != LexAnn.TOK_ENDIF && tok.ttype != LexAnn.TOK_ELSEIFF)
                     {
                         parseStmt();
                         if (tok.ttype == LexAnn.TOK_BREAK || tok.ttype == LexAnn.TOK_CONTINUE)
@@ -616,7 +616,7 @@ namespace rough
                         GetNextToken();
                     }
                     //如果执行到了这里
-                    if (tok.ttype == LexAnn.TOK_ELSE || tok.ttype == LexAnn.TOK_ELSEIF || tok.ttype == LexAnn.TOK_FORCEDWORD)
+                    if (tok.ttype == LexAnn.TOK_ELSE || tok.ttype == LexAnn.TOK_ELSEIF || tok.ttype == LexAnn.TOK_ELSEIFF)
                     {
                         // Skip the rest of the branches up to the matching endif. Every if raises
                         // depth. A one-line "if ... then stmt" lowers it again at its then, since
@@ -627,12 +627,12 @@ namespace rough
                         {
                             GetNextToken();
                             if (tok.ttype == LexAnn.TOK_COND_IF) depth++;
-                            if (tok.ttype == LexAnn.TOK_EOL) ParseError("错误：不能找到endif标记");
+                            if (tok.ttype == LexAnn.TOK_EOF) ParseError("错误：不能找到endif标记");
                             if (tok.ttype == LexAnn.TOK_ENDIF) depth--;
                             if (tok.ttype == LexAnn.TOK_THEN)
                             {
                                 GetNextToken();
-                                if (tok.ttype != LexAnn.TOK_CACHE)
+                                if (tok.ttype != LexAnn.TOK_EOL)
                                 {
                                     depth--;
                                 }
@@ -652,20 +652,20 @@ namespace rough
                     //忽略到endif的作用域位置
                     depth = 1;
                     // Condition failed. Skip to the matching endif, or stop at an else, elseif or
-                    // TOK_FORCEDWORD on this if's own level (depth 1). Branch words of nested ifs
+                    // elseiff on this if's own level (depth 1). Branch words of nested ifs
                     // are passed over.
                     do
                     {
                         GetNextToken();
                         if (tok.ttype == LexAnn.TOK_COND_IF) depth++;
-                        if (tok.ttype == LexAnn.TOK_EOL) ParseError("错误：不能找到endif标记");
+                        if (tok.ttype == LexAnn.TOK_EOF) ParseError("错误：不能找到endif标记");
                         if (tok.ttype == LexAnn.TOK_ENDIF) depth--;
-                        if ((tok.ttype == LexAnn.TOK_ELSE || tok.ttype == LexAnn.TOK_ELSEIF || tok.ttype == LexAnn.TOK_FORCEDWORD)
+                        if ((tok.ttype == LexAnn.TOK_ELSE || tok.ttype == LexAnn.TOK_ELSEIF || tok.ttype == LexAnn.TOK_ELSEIFF)
                                 && depth == 1) depth--;
                         if (tok.ttype == LexAnn.TOK_THEN)
                         {
                             GetNextToken();
-                            if (tok.ttype != LexAnn.TOK_CACHE)
+                            if (tok.ttype != LexAnn.TOK_EOL)
                             {
                                 depth--;
                             }
@@ -700,7 +700,7 @@ namespace rough
                         // closes its own scope, and consumes the shared endif.
                         parseIf();
                     }
-                    else if (tok.ttype == LexAnn.TOK_FORCEDWORD)
+                    else if (tok.ttype == LexAnn.TOK_ELSEIFF)
                     {
                         parseIff();
                     }
@@ -754,7 +754,7 @@ namespace rough
                 else
                 {
                     GetNextToken();
-                    while (tok.ttype != LexAnn.TOK_ENDWHILE && tok.ttype != LexAnn.TOK_EOL)
+                    while (tok.ttype != LexAnn.TOK_ENDWHILE && tok.ttype != LexAnn.TOK_EOF)
                     {
                         //递归执行
                         parseStmt();
@@ -791,7 +791,7 @@ namespace rough
                 GetNextToken();
                 if (tok.ttype == LexAnn.TOK_WHILE) depth++;
                 if (tok.ttype == LexAnn.TOK_ENDWHILE) depth--;
-                if (tok.ttype == LexAnn.TOK_EOL) ParseError("错误：不能找到 endwhile结束标记");
+                if (tok.ttype == LexAnn.TOK_EOF) ParseError("错误：不能找到 endwhile结束标记");
             } while (depth > 0);
             GetNextToken();
         }
@@ -883,7 +883,7 @@ namespace rough
             }
 
             // Skip to endfunc. A func inside the body is an error, so definitions do not nest.
-            while (tok.ttype != LexAnn.TOK_ENDFUNC && tok.ttype != LexAnn.TOK_EOL)
+            while (tok.ttype != LexAnn.TOK_ENDFUNC && tok.ttype != LexAnn.TOK_EOF)
             {
                 GetNextToken();
                 if (tok.ttype == LexAnn.TOK_FUNC) ParseError("节点方法");
@@ -1041,7 +1041,7 @@ namespace rough
                     case LexAnn.TOK_DBL:
                     case LexAnn.TOK_ARRAY:
                     case LexAnn.TOK_NC:
-                    case LexAnn.TOK_NEWOBJ:
+                    case LexAnn.TOK_MEMBER:
                     case LexAnn.TOK_BOOL:
                         if (!needSetVal)
                         {
@@ -1138,7 +1138,7 @@ namespace rough
                                         break;
                                     }
 
-                                case LexAnn.TOK_NEWOBJ:
+                                case LexAnn.TOK_MEMBER:
                                     {
                                         string fname = (string)tok.value;
                                         //引用
@@ -1146,7 +1146,7 @@ namespace rough
                                         // ParseMemberExpression has already read past the member.
                                         // The token is pushed back so the loop's nextToken reads
                                         // it again instead of skipping it.
-                                        if (tok.ttype != LexAnn.TOK_CACHE)
+                                        if (tok.ttype != LexAnn.TOK_EOL)
                                         {
                                             tok.pushBack();
                                         }
@@ -1340,7 +1340,7 @@ namespace rough
                         break;
                     // These end the expression so a for header can read its start, end and step
                     // one after another.
-                    case LexAnn.TOK_MACRO:
+                    case LexAnn.TOK_TO:
                     case LexAnn.TOK_STEP://终结当前的计算
                         finished = true;
                         break;
@@ -1399,7 +1399,7 @@ namespace rough
             // The token after the member name decides what happens. Another link reads the
             // property and continues on it. '=' sets it and returns null. '(' calls a method.
             // Anything else reads the property.
-            if (tok.ttype == LexAnn.TOK_NEWOBJ)
+            if (tok.ttype == LexAnn.TOK_MEMBER)
             {
                 RSObject tmpFSObj = IntrospectorBase.GetProperty(ob, mName);
                 if (tmpFSObj == null)
@@ -1425,7 +1425,7 @@ namespace rough
                 //调用方法
                 return CallFunctionExpression(ob, mName);
             }
-            else if (tok.ttype == LexAnn.TOK_CACHE)
+            else if (tok.ttype == LexAnn.TOK_EOL)
             {
                 return IntrospectorBase.GetProperty(ob, mName);
             }
@@ -1472,7 +1472,7 @@ namespace rough
 
 
             // Another link after ')' calls this method, then calls the next method on its result.
-            if (tok.ttype == LexAnn.TOK_NEWOBJ) // *调用由自选方法*
+            if (tok.ttype == LexAnn.TOK_MEMBER) // *调用由自选方法*
             {
                 RSObject returnValue = IntrospectorBase.GetMethodValue(ob, mName, paramList);
                 GetNextToken();
@@ -1480,7 +1480,7 @@ namespace rough
                 GetNextToken();
                 return CallFunctionExpression(returnValue, method2);
             }
-            else if (tok.ttype == LexAnn.TOK_CACHE || tok.ttype == LexAnn.TOK_RPAREN || tok.ttype == LexAnn.TOK_STEP)
+            else if (tok.ttype == LexAnn.TOK_EOL || tok.ttype == LexAnn.TOK_RPAREN || tok.ttype == LexAnn.TOK_STEP)
             {
                 return IntrospectorBase.GetMethodValue(ob, mName, paramList);
             }
@@ -1602,8 +1602,8 @@ namespace rough
         private void GetNextToken()
         {
             // Only the end-of-line token moves the loader to the next line. maxLine is inclusive:
-            // parse(3, 5) reads lines 3, 4 and 5 and then yields TOK_EOL.
-            if (tok.ttype == LexAnn.TOK_CACHE)
+            // parse(3, 5) reads lines 3, 4 and 5 and then yields TOK_EOF.
+            if (tok.ttype == LexAnn.TOK_EOL)
             {
                 //这里判定超出了最大行数为界限
                 if (code.getCurLine() < maxLine)
@@ -1614,7 +1614,7 @@ namespace rough
                 }
                 else
                 {
-                    tok.ttype = LexAnn.TOK_EOL;
+                    tok.ttype = LexAnn.TOK_EOF;
                 }
 
             }
