@@ -119,9 +119,9 @@ namespace rough
             {
                 //从当前的作用域里面删除
                 IList<string> a = (IList<string>)varDepthTable[varDepth];
-                foreach (string is_do in a)
+                foreach (string name in a)
                 {
-                    RemoveVar(is_do);
+                    RemoveVar(name);
                 }
                 //当前的作用域没用
                 varDepthTable.Remove(varDepth);
@@ -256,7 +256,7 @@ namespace rough
                     break;
                 //for循环
                 case LexAnn.TOK_FOR:
-                    praseFor();
+                    parseFor();
                     break;
                 //从方法中退出
                 case LexAnn.TOK_RETURN:
@@ -320,7 +320,7 @@ namespace rough
          * ...
          * endfor
          */
-        private void praseFor()
+        private void parseFor()
         {
             int startPos = 0;//开始的位置
             bool isOk = true;//是否继续循环
@@ -521,25 +521,25 @@ namespace rough
         */
         private void parseIf()
         {
-            praseCommonIf(true);
+            parseCommonIf(true);
         }
         // if FTLEX 1
         // create function "if()" to inlaid the script.
         private void parseIff()
         {
-            praseCommonIf(false);
+            parseCommonIf(false);
         }
 
         /**
          * isIf is false is iff
          */
-        private void praseCommonIf(bool isIf)
+        private void parseCommonIf(bool isIf)
         {
             // Shared by if and iff. "if cond then stmt" on one line needs no endif. Otherwise the
             // block runs up to else, elseif, elseiff or endif.
             bool expVal;
             int depth;
-            bool bool_to_if = false;//老的方式不需要这个变量
+            bool oneLineIf = false;//老的方式不需要这个变量
             GetNextToken();
             //If(计算表达示)
             object tmp = ParseExpr();
@@ -549,7 +549,7 @@ namespace rough
             if (tmp is bool) expVal = Convert.ToBoolean(tmp);
             else if (tmp is int)
             {
-                expVal = (Convert.ToInt32(tmp) > 0 ? 1 : 0) == 1;
+                expVal = Convert.ToInt32(tmp) > 0;
             }
             else
             {
@@ -592,12 +592,12 @@ namespace rough
                     }
 
                     // A one-line if has no endif, so the block handling below is skipped.
-                    bool_to_if = true;
+                    oneLineIf = true;
                 }
                 //以行结束
             }
             //没有找到 then 之后的语句
-            if (!bool_to_if)
+            if (!oneLineIf)
             {
                 //if的条件满足
                 if (expVal ^ isIf != true)
@@ -892,7 +892,7 @@ namespace rough
 
             GetNextToken();
 
-            funcs[(string)name] = entry;
+            funcs[name] = entry;
         }
         private void parseFunctionEnd()
         {
@@ -1140,7 +1140,6 @@ namespace rough
 
                                 case LexAnn.TOK_MEMBER:
                                     {
-                                        string fname = (string)tok.value;
                                         //引用
                                         retVal = ParseMemberExpression();
                                         // ParseMemberExpression has already read past the member.
@@ -1238,7 +1237,7 @@ namespace rough
                             // The token type itself is stored as the operator code. GetPrio and
                             // evalETree look it up by the OP_ constants, so each operator's TOK_
                             // value must equal its OP_ value.
-                            opNode.value = Convert.ToInt32(tok.ttype);
+                            opNode.value = tok.ttype;
                             if (curNode.parent != null)
                             {
                                 // Operator precedence is built as a tree. curNode is the last
@@ -1409,8 +1408,7 @@ namespace rough
 
                 //再往前走一步 ..检查表达示的正确性
                 GetNextToken();
-                RSObject retProeprtyF = CallMemberExpression(tmpFSObj);
-                return retProeprtyF;
+                return CallMemberExpression(tmpFSObj);
             }
             else if (tok.ttype == (LexAnn.TOK_ASSIGN))//结束
             {
@@ -1432,8 +1430,7 @@ namespace rough
             else
             {
                 //读取属性 并返回
-                RSObject tmpF = IntrospectorBase.GetProperty(ob, mName);
-                return tmpF;
+                return IntrospectorBase.GetProperty(ob, mName);
             }
         }
         //用户操作
@@ -1552,7 +1549,7 @@ namespace rough
                 // in the body.
                 for (int i = 0; i < entry.paramNames.Count; i++)
                 {
-                    curVars[entry.paramNames[i].ToString()] = param[i];
+                    curVars[entry.paramNames[i]] = param[i];
                 }
                 Parser sub;
                 // Globals are always the top-level parser's vars. A top-level caller passes its
