@@ -148,8 +148,8 @@ namespace RoughScript.Tests
                 "endfunc",
                 "n = twice(n)");
             Assert.Equal(8, ((RSObject)host.getScriptVar("n")).getObject());
-            Assert.True(host.ContainScriptEunction("twice"));
-            Assert.False(host.ContainScriptEunction("print"));
+            Assert.True(host.ContainScriptFunction("twice"));
+            Assert.False(host.ContainScriptFunction("print"));
             Assert.Equal(14, ((RSObject)host.callScriptFunction("twice", new List<object> { new RSObject(7) })).getObject());
         }
 

@@ -139,7 +139,7 @@ namespace rough
         public void setVarEntry(string name, object index, object value)
         {
 
-            bool flag = false;
+            bool handled = false;
 
             for (int i = 0; i < extensions.Count; i++)
             {
@@ -151,13 +151,13 @@ namespace rough
                     {
                         if (!(VarSetter is IRSVarExtension)) continue;
                         ((IRSVarExtension)VarSetter).SetVar(name, value);
-                        flag = true;
+                        handled = true;
                     }
                     else
                     {
                         if (!(VarSetter is IRSArrayExtension)) continue;
                         ((IRSArrayExtension)VarSetter).SetVar(name, index, value);
-                        flag = true;
+                        handled = true;
 
                     }
 
@@ -171,7 +171,7 @@ namespace rough
 
             }//end for;
         // Falls back to this script's own SetVar only when no extension took the write.
-        if (!flag)
+        if (!handled)
         {
 
             this.SetVar(name, value);
@@ -199,18 +199,18 @@ namespace rough
     {
         for (int i = 0; i < extensions.Count; i++)
         {
-            IRSExtension VarSetter = (IRSExtension)extensions[i];
+            IRSExtension VarGetter = (IRSExtension)extensions[i];
 
             try
             {
                 if (index == null)
                 {
-                    return ((IRSVarExtension)VarSetter).GetVar(name);
+                    return ((IRSVarExtension)VarGetter).GetVar(name);
 
                 }
                 else
                 {
-                    return ((IRSArrayExtension)VarSetter).GetVar(name, index);
+                    return ((IRSArrayExtension)VarGetter).GetVar(name, index);
 
                 }
 
@@ -358,7 +358,7 @@ namespace rough
      * 
      * @param name 函数名
      */
-    public bool ContainScriptEunction(string name)
+    public bool ContainScriptFunction(string name)
     {
         return this.parser.ContainFunction(name);
     }
