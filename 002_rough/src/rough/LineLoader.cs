@@ -125,8 +125,8 @@ namespace rough
             {
                 int index;
                 if ((index = s.IndexOf('#')) == -1) return false;
-                int quota = s.IndexOf('"');
-                if (quota == -1 || index < quota)
+                int quote = s.IndexOf('"');
+                if (quote == -1 || index < quote)
                 {
                     return true;
                 }
@@ -135,14 +135,14 @@ namespace rough
                     bool inString = true;
                     while (inString)
                     {
-                        s = s.Substring(quota + 1);
-                        quota = s.IndexOf('"');
-                        if (quota == -1) return false;   // 引号没有闭合，'#' 在字符串里
-                        if (quota == 0 || s.ToCharArray()[quota - 1] != '\\')
+                        s = s.Substring(quote + 1);
+                        quote = s.IndexOf('"');
+                        if (quote == -1) return false;   // 引号没有闭合，'#' 在字符串里
+                        if (quote == 0 || s[quote - 1] != '\\')
                             inString = false;
                     }
 
-                    s = s.Substring(quota + 1);
+                    s = s.Substring(quote + 1);
                 }
             }
             return false;

@@ -217,7 +217,7 @@ namespace rough.extend
                     continue;
                 }
 
-                object tmp = null; ;
+                object tmp = null;
                 if (o is RSObject)
                 {
                     tmp = (o as RSObject).getObject();
@@ -235,8 +235,7 @@ namespace rough.extend
                     Array a = tmp as Array;
 
                     int rest = a.Length % MAX_UNIT;
-                    int cn = 0;
-                    cn = a.Length / MAX_UNIT;
+                    int cn = a.Length / MAX_UNIT;
 
                     int ptr = 0;
 
@@ -322,17 +321,7 @@ namespace rough.extend
                 return null;
             }
 
-            object z = null;
-            try
-            {
-                z = objectMethod(obj, m, value.ToArray());
-            }
-            catch (Exception e)
-            {
-                throw e;
-            }
-
-            return z;
+            return objectMethod(obj, m, value.ToArray());
         }
 
         protected object getObjectVar(object o, string name)
@@ -377,8 +366,7 @@ namespace rough.extend
 
                 for (; ct >= 0; --ct)
                 {
-                    object o = null;
-                    o = param[ct];
+                    object o = param[ct];
                     if (o is RSObject) o = (o as RSObject).getObject();
                     rst[ct] = o;
 

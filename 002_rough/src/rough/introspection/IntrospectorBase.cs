@@ -107,13 +107,13 @@ namespace rough.introspection
             }
             // Only public properties are searched, then public fields; a name matching neither
             // gives null.
-            PropertyInfo[] methods = classObj.GetProperties();
+            PropertyInfo[] properties = classObj.GetProperties();
 
-            for (int i = 0; i < methods.Length; i++)
+            for (int i = 0; i < properties.Length; i++)
             {
 
-                PropertyInfo method = methods[i];
-                if (method.Name == name)
+                PropertyInfo property = properties[i];
+                if (property.Name == name)
                 {
 
                     PropertyInfo p = classObj.GetProperty(name);
@@ -127,9 +127,9 @@ namespace rough.introspection
             for (int i = 0; i < fields.Length; i++)
             {
 
-                FieldInfo method = fields[i];
+                FieldInfo field = fields[i];
 
-                if (method.Name == name)
+                if (field.Name == name)
                 {
 
                     FieldInfo f = classObj.GetField(name);
@@ -156,13 +156,13 @@ namespace rough.introspection
             }
             // Properties are tried before fields; a name matching neither is ignored without an
             // error.
-            PropertyInfo[] methods = classObj.GetProperties();
+            PropertyInfo[] properties = classObj.GetProperties();
 
-            for (int i = 0; i < methods.Length; i++)
+            for (int i = 0; i < properties.Length; i++)
             {
 
-                PropertyInfo method = methods[i];
-                if (method.Name == name)
+                PropertyInfo property = properties[i];
+                if (property.Name == name)
                 {
 
                     PropertyInfo p = classObj.GetProperty(name); 
@@ -176,9 +176,9 @@ namespace rough.introspection
             for (int i = 0; i < fields.Length; i++)
             {
 
-                FieldInfo method = fields[i];
+                FieldInfo field = fields[i];
 
-                if (method.Name == name)
+                if (field.Name == name)
                 {
 
                     FieldInfo f = classObj.GetField(name);
@@ -250,7 +250,7 @@ namespace rough.introspection
             object result = null;
             try
             {
-                result = method.Invoke(obj.getObject(), ((IList<object>)param).ToArray());
+                result = method.Invoke(obj.getObject(), param.ToArray());
             }
             catch (Exception e)
             {
