@@ -20,8 +20,8 @@ namespace RoughtScriptConsole
                 ," endif"
             };
 
-            // Loads the script lines with a second argument of 1; the meaning of that argument is
-            // not shown here.
+            // The second argument is the number of the first line, which error messages count
+            // from.
             rs.Load(source, 1);
 
             rs.Run();
