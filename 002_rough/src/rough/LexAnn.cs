@@ -266,9 +266,9 @@ namespace rough
         {
             int cBufLength = 0;
             value = null;
-            ttype = 0;
+            ttype = TOK_UNDEF;
 
-            while (ttype == 0)
+            while (ttype == TOK_UNDEF)
             {
                 bool notEOF = true;
                 switch (c)

@@ -736,7 +736,7 @@ namespace rough
                 else
                 {
                     if (tmp is RSObject) tmp = ((RSObject)tmp).getObject();
-                    if (tmp is bool) exprVal = Convert.ToBoolean(tmp) ? 1 : 0;
+                    if (tmp is bool) exprVal = Convert.ToBoolean(tmp) ? FS_TRUE : FS_FALSE;
                     else if (tmp is int)
                     {
                         exprVal = (int)tmp;
@@ -747,7 +747,7 @@ namespace rough
                         return;
                     }
                 }
-                if (exprVal == 0)
+                if (exprVal == FS_FALSE)
                 {
                     setPos = false;
                 }
