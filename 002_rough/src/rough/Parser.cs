@@ -354,22 +354,22 @@ namespace rough
             try
             {
                 //当前的计算结果变量
-                RSObject tmpAB = ParseExpr() as RSObject;
+                RSObject toObj = ParseExpr() as RSObject;
                 //循环的结束值
-                toPos = Convert.ToInt32(tmpAB.getObject());
+                toPos = Convert.ToInt32(toObj.getObject());
 
                 //循环变量
-                RSObject tmpT = GetVar(temp_var_name) as RSObject;
+                RSObject startObj = GetVar(temp_var_name) as RSObject;
                 //循环的开始值
-                startPos = Convert.ToInt32(tmpT.getObject());
+                startPos = Convert.ToInt32(startObj.getObject());
 
                 //计算 步长 的时候
                 if (tok.ttype == (LexAnn.TOK_STEP))
                 {
                     GetNextToken();
                     //步长的计算
-                    RSObject tmpC = ParseExpr() as RSObject;
-                    addPos = Convert.ToInt32(tmpC.getObject());
+                    RSObject stepObj = ParseExpr() as RSObject;
+                    addPos = Convert.ToInt32(stepObj.getObject());
                 }
             }
             catch
